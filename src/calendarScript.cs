@@ -340,7 +340,7 @@ public class calendarScript : MonoBehaviour {
 
             // A day won on the day gets dayCrown, a day won later gets pastDayCrown, and an unwon
             // day gets a plain button. Every won day counts toward winsInMonth.
-            if (j < day || currentMonth.Month < now.Month) { // prevDays
+            if (j < day || currentMonth < new DateTime (now.Year, now.Month, 1)) { // prevDays
                 
                 if ((monthData & (1 << j)) != 0) {
                     winsInMonth++;
@@ -364,7 +364,7 @@ public class calendarScript : MonoBehaviour {
                     Button dayClick = item.GetComponentInChildren<Button>();
                     dayClick.onClick.AddListener (delegate { onDayItem (parmDayOfMonth); });
                 }
-			} else if (j == day && currentMonth.Month == now.Month) {
+			} else if (j == day && currentMonth.Month == now.Month && currentMonth.Year == now.Year) {
                 if ((monthData & (1 << j)) != 0) {
                     winsInMonth++;
                     days.Add (item = Instantiate (currentDayCrown));
