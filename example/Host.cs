@@ -1,6 +1,7 @@
 // The start: a short host that does the engine's part for the game's scripts. It builds the "menu" and "game" scenes
 // in code, as the scene files would hold them, loads "menu" and passes the commands on standard input to them.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -146,7 +147,7 @@ public static class Host {
 		var go = GameObject.roots.FirstOrDefault (root => root.name == names [0]);
 		foreach (var name in names.Skip (1)) {
 			if (go == null) break;
-			var children = Enumerable.Range (0, go.transform.childCount).Select (i => go.transform.GetChild (i).gameObject).ToList ();
+			var children = childrenOf (go);
 			int index;
 			go = int.TryParse (name, out index) ? children.ElementAtOrDefault (index) : children.FirstOrDefault (child => child.name == name);
 		}
@@ -175,10 +176,14 @@ public static class Host {
 		var camera = go.GetComponent<Camera> ();
 		if (camera != null) line += " size " + camera.orthographicSize;
 		Console.WriteLine (line);
-		for (var i = 0; i < go.transform.childCount; i++) {
-			var child = go.transform.GetChild (i).gameObject;
-			var unique = Enumerable.Range (0, go.transform.childCount).Count (j => go.transform.GetChild (j).gameObject.name == child.name) == 1;
-			show (child, path + "/" + (unique ? child.name : "" + i));
+		var children = childrenOf (go);
+		for (var i = 0; i < children.Count; i++) {
+			var unique = children.Count (child => child.name == children [i].name) == 1;
+			show (children [i], path + "/" + (unique ? children [i].name : "" + i));
 		}
+	}
+
+	static List<GameObject> childrenOf (GameObject go) {
+		return Enumerable.Range (0, go.transform.childCount).Select (i => go.transform.GetChild (i).gameObject).ToList ();
 	}
 }
