@@ -446,7 +446,7 @@ public class calendarScript : MonoBehaviour {
         
 		Sequence sequence = DOTween.Sequence ();
         
-		sequence.SetLoops (-1).Append(image.DOFade (0.5f, 1.0f)).Append(image.DOFade (1.0f, 1.0f));
+		sequence.SetTarget (image).SetLoops (-1).Append(image.DOFade (0.5f, 1.0f)).Append(image.DOFade (1.0f, 1.0f));
 
 		rectTransform = progressBar.GetComponentInChildren<RectTransform>();
 		var t = rectTransform.rect;

@@ -106,6 +106,11 @@ namespace DG.Tweening {
 			return tween;
 		}
 
+		public static T SetTarget<T> (this T tween, object target) where T : Tween {
+			tween.target = target;
+			return tween;
+		}
+
 		public static T OnComplete<T> (this T tween, Action action) where T : Tween {
 			tween.onComplete = action;
 			return tween;
@@ -136,10 +141,11 @@ namespace DG.Tweening {
 		}
 
 		/// <summary>
-		/// Stops the tweens on the target, and the sequences that hold one, leaving values where they are.
+		/// Stops the playing tweens and sequences whose target is this, leaving values where they are; a tween
+		/// inside a sequence plays on with its sequence.
 		/// </summary>
 		public static int DOKill (this Component target, bool complete) {
-			return DOTween.active.RemoveAll (t => t.target == target || (t is Sequence && ((Sequence) t).tweens.Exists (n => n.target == target)));
+			return DOTween.active.RemoveAll (t => t.target == target);
 		}
 	}
 }

@@ -147,7 +147,8 @@ public class GameTests {
 		int month, day, year;
 		calendar.getChallengeDate (out month, out day, out year);
 		Assert.Equal (5, day);
-		Assert.NotNull (find ("Calendar/Grid/4/Cursor"));
+		frames (0.5f, 1);
+		Assert.Equal (0.75f, find ("Calendar/Grid/4/Cursor").GetComponent<Image> ().color.a);
 	}
 
 	[Fact]
@@ -164,6 +165,9 @@ public class GameTests {
 		Assert.Equal (2 * 31 + 4, GameScript.instance.challenge);
 		Assert.Equal (GameScript.GameState.playing, GameScript.instance.calendarGameState);
 		Assert.False (find ("Calendar").activeSelf);
+		var cursor = find ("Calendar/Grid/4/Cursor").GetComponent<Image> ();
+		frames (0.5f, 1);
+		Assert.Equal (1f, cursor.color.a);
 	}
 
 	[Fact]
