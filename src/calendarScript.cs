@@ -222,13 +222,13 @@ public class calendarScript : MonoBehaviour {
         highlightPlayButton();
         
         RectTransform rectTransform = calendarObject.GetComponentInChildren<RectTransform>();
-		Text currentMonth1 = monthHeader.GetComponentInChildren<Text>();
+		Text monthLabel = monthHeader.GetComponentInChildren<Text>();
 
 		// The year shows only for another year, e.g. "December 16".
 		if (currentMonth.Year ==  now.Year) {
-			currentMonth1.text = currentMonth.ToString ("MMMM");
+			monthLabel.text = currentMonth.ToString ("MMMM");
 		} else {
-			currentMonth1.text = currentMonth.ToString ("MMMM yy");
+			monthLabel.text = currentMonth.ToString ("MMMM yy");
 		}
 
 		now = DateTime.Now;
@@ -283,10 +283,10 @@ public class calendarScript : MonoBehaviour {
         
 		float yPosition = 9;
 
-		var t1 = rectTransform.rect;
+		var calendarRect = rectTransform.rect;
 
 		// Tall screens, taller than 1.4 times the width, start the grid lower.
-		if (t1.height / t1.width > 1.4) {
+		if (calendarRect.height / calendarRect.width > 1.4) {
 			yPosition = 50;
 		}
         
@@ -335,7 +335,7 @@ public class calendarScript : MonoBehaviour {
 		for (var j = 0; j < nDaysInMonth; j++) {
 
             //closure fix
-            int parmDayOfMonth = j;
+            int dayIndex = j;
             GameObject item;
 
             // A day won on the day gets dayCrown, a day won later gets pastDayCrown, and an unwon
@@ -345,13 +345,13 @@ public class calendarScript : MonoBehaviour {
                 if ((monthData & (1 << j)) != 0) {
                     winsInMonth++;
                     days.Add (item = Instantiate (dayCrown));
-                    Button dayCrown2 = item.GetComponentInChildren<Button> ();
-                    dayCrown2.onClick.AddListener (delegate { onDayCrown (parmDayOfMonth); });
+                    Button crownClick = item.GetComponentInChildren<Button> ();
+                    crownClick.onClick.AddListener (delegate { onDayCrown (dayIndex); });
                 } else if ((monthDataExtension & (1  << j)) != 0) {
                     winsInMonth++;
                     days.Add (item = Instantiate (pastDayCrown));
-                    Button dayCrown2 = item.GetComponentInChildren<Button> ();
-                    dayCrown2.onClick.AddListener (delegate { onDayCrown (parmDayOfMonth); });
+                    Button crownClick = item.GetComponentInChildren<Button> ();
+                    crownClick.onClick.AddListener (delegate { onDayCrown (dayIndex); });
                 }
                 else {
                     thisWeek++;
@@ -362,19 +362,19 @@ public class calendarScript : MonoBehaviour {
                     dayHeader.text = "" + (j + 1);
                     
                     Button dayClick = item.GetComponentInChildren<Button>();
-                    dayClick.onClick.AddListener (delegate { onDayItem (parmDayOfMonth); });
+                    dayClick.onClick.AddListener (delegate { onDayItem (dayIndex); });
                 }
 			} else if (j == day && currentMonth.Month == now.Month && currentMonth.Year == now.Year) {
                 if ((monthData & (1 << j)) != 0) {
                     winsInMonth++;
                     days.Add (item = Instantiate (currentDayCrown));
-                    Button dayCrown2 = item.GetComponentInChildren<Button> ();
-                    dayCrown2.onClick.AddListener (delegate { onCurrentDayCrown (parmDayOfMonth); });
+                    Button crownClick = item.GetComponentInChildren<Button> ();
+                    crownClick.onClick.AddListener (delegate { onCurrentDayCrown (dayIndex); });
                 } else if ((monthDataExtension & (1 << j)) != 0) {
                     winsInMonth++;
                     days.Add (item = Instantiate (pastDayCrown));
-                    Button dayCrown2 = item.GetComponentInChildren<Button> ();
-                    dayCrown2.onClick.AddListener (delegate { onDayCrown (parmDayOfMonth); });
+                    Button crownClick = item.GetComponentInChildren<Button> ();
+                    crownClick.onClick.AddListener (delegate { onDayCrown (dayIndex); });
                 }
                 else {
 					
@@ -386,7 +386,7 @@ public class calendarScript : MonoBehaviour {
                     dayHeader.text = "" + (j + 1);
                     
                     Button dayClick = item.GetComponentInChildren<Button>();
-                    dayClick.onClick.AddListener (delegate { onCurrentDayItem (parmDayOfMonth); });
+                    dayClick.onClick.AddListener (delegate { onCurrentDayItem (dayIndex); });
                 }
 			} else {
                 thisWeek++;
@@ -398,7 +398,7 @@ public class calendarScript : MonoBehaviour {
                 
 				Button dayClick = item.GetComponentInChildren<Button>();
                 
-                dayClick.onClick.AddListener (delegate { onDayItem (parmDayOfMonth); });
+                dayClick.onClick.AddListener (delegate { onDayItem (dayIndex); });
                 
                 // Future days are dimmed to 25% at once, with a duration of 0.
                 dayClick.image.DOFade (0.25f, 0f);
@@ -449,7 +449,7 @@ public class calendarScript : MonoBehaviour {
 		sequence.SetTarget (image).SetLoops (-1).Append(image.DOFade (0.5f, 1.0f)).Append(image.DOFade (1.0f, 1.0f));
 
 		rectTransform = progressBar.GetComponentInChildren<RectTransform>();
-		var t = rectTransform.rect;
+		var barRect = rectTransform.rect;
 
 		var grey = new Color32(80, 90, 100, 255);
 		var white = new Color32(255, 255, 255, 255);
@@ -459,14 +459,14 @@ public class calendarScript : MonoBehaviour {
 		// fills its own part of the 517-wide bar.
 		if (winsInMonth < 10)
 		{
-			t.width = calcRelative(winsInMonth, 0f, 10f, 0f, 108f);
+			barRect.width = calcRelative(winsInMonth, 0f, 10f, 0f, 108f);
 			house_01.GetComponent<Image>().color = grey;
 			house_02.GetComponent<Image>().color = grey;
 			house_03.GetComponent<Image>().color = grey;
 		}
 		else if (winsInMonth < 20)
 		{
-			t.width = calcRelative(winsInMonth, 10f, 20f, 108f, 265f);
+			barRect.width = calcRelative(winsInMonth, 10f, 20f, 108f, 265f);
 			house_01.GetComponent<Image>().color = white;
 			house_02.GetComponent<Image>().color = grey;
 			house_03.GetComponent<Image>().color = grey;
@@ -474,20 +474,20 @@ public class calendarScript : MonoBehaviour {
 		else if (winsInMonth < nDaysInMonth)
 		{
 			// 25 wins in a 30-day month gives 265 + 5/10 * 252 = 391.
-			t.width = calcRelative(winsInMonth, 20f, nDaysInMonth, 265f, 517f);
+			barRect.width = calcRelative(winsInMonth, 20f, nDaysInMonth, 265f, 517f);
 			house_01.GetComponent<Image>().color = white;
 			house_02.GetComponent<Image>().color = white;
 			house_03.GetComponent<Image>().color = grey;
 		}
 		else
 		{
-			t.width = 517f;
+			barRect.width = 517f;
 			house_01.GetComponent<Image>().color = white;
 			house_02.GetComponent<Image>().color = white;
 			house_03.GetComponent<Image>().color = white;
 		}
         
-		rectTransform.sizeDelta = new Vector2(t.width,rectTransform.rect.height);
+		rectTransform.sizeDelta = new Vector2(barRect.width,rectTransform.rect.height);
 
         calendarProgressStarLabel.text = "" + winsInMonth;
         
@@ -701,12 +701,12 @@ public class calendarScript : MonoBehaviour {
     
     public void showWinningStars() {
         // Stars sit on the selected day and are removed after one second.
-        GameObject starPrefab = (UnityEngine.Object.Instantiate(Resources.Load("Prefabs/stars"))) as GameObject;
+        GameObject stars = (UnityEngine.Object.Instantiate(Resources.Load("Prefabs/stars"))) as GameObject;
         
-        starPrefab.transform.SetParent(days[currentDayIndex].transform);
-        starPrefab.transform.localScale = Vector3.one;
-        starPrefab.transform.localPosition = new Vector3(0.0f, 0.0f, -1);
+        stars.transform.SetParent(days[currentDayIndex].transform);
+        stars.transform.localScale = Vector3.one;
+        stars.transform.localPosition = new Vector3(0.0f, 0.0f, -1);
         
-        Destroy (starPrefab, 1);
+        Destroy (stars, 1);
     } // showWinningStars()
 }
