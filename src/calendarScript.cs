@@ -209,10 +209,9 @@ public class calendarScript : MonoBehaviour {
 	/// </summary>
 	private void layoutMonth(DateTime currentMonth, bool justWon = false) {
         
-        var now2 = DateTime.Now;
         // If the real month changed while the game stayed open, this jumps to the new month and
         // grows flags before drawing.
-        if (now2.Month != now.Month) {
+        if (DateTime.Now.Month != now.Month) {
             now = DateTime.Now;
             this.currentMonth = currentMonth = new DateTime(now.Year, now.Month, 1);
             currentDayIndex = now.Day - 1;
@@ -272,14 +271,8 @@ public class calendarScript : MonoBehaviour {
 
 		var day = now.Day - 1;
 
-		float offset;
-
 		// Seven columns 80 apart, from Sunday at -240 to Saturday at 240.
-		if (firstDayOfMonth >= 3) {
-			offset = -240 + firstDayOfMonth * 80;
-		} else {
-			offset = -240 + firstDayOfMonth * 80;
-		}
+		float offset = -240 + firstDayOfMonth * 80;
         
 		float yPosition = 9;
 
@@ -692,8 +685,6 @@ public class calendarScript : MonoBehaviour {
 
         currentMonth = new DateTime(year, month, 1);
         currentDayIndex = day - 1;
-        
-        now = DateTime.Now;
 
 		createData ();
 		layoutMonth (currentMonth);
@@ -701,7 +692,7 @@ public class calendarScript : MonoBehaviour {
     
     public void showWinningStars() {
         // Stars sit on the selected day and are removed after one second.
-        GameObject stars = (UnityEngine.Object.Instantiate(Resources.Load("Prefabs/stars"))) as GameObject;
+        GameObject stars = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/stars")) as GameObject;
         
         stars.transform.SetParent(days[currentDayIndex].transform);
         stars.transform.localScale = Vector3.one;
