@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Sessions are measured at start and on every resume.
@@ -8,13 +7,11 @@ public class TuneScript : MonoBehaviour {
 
 	// Use this for initialization
 	void Awake () {
-        {
-            // Initialize first with the pre-implanted constants
-            TuneSDK.Tune.Init("YOUR_ADVERTISER_ID", "YOUR_CONVERSION_KEY");      
+        // Initialize first with the pre-implanted constants
+        TuneSDK.Tune.Init("YOUR_ADVERTISER_ID", "YOUR_CONVERSION_KEY");      
 
-            // We can also measure a session to get install & update counts.
-            TuneSDK.Tune.MeasureSession();
-        }
+        // We can also measure a session to get install & update counts.
+        TuneSDK.Tune.MeasureSession();
     }
 
     void OnApplicationPause(bool pauseStatus) {
